@@ -90,6 +90,7 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Internal
             {
                 throw new ArgumentNullException("ecuC");
             }
+            messageWrapper.Submit(new UpdateEcuCStartedInfoMessage(ecuCConfiguration));
             this.ecuCWrapper = ecuC;
 
             // do connection analysis to ensure that all necessary connection information is available
@@ -119,6 +120,7 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Internal
                     path.GlobalPdu = pduCollections.SubContainers.FirstOrDefault(c => c.Name.Equals(path.PduValue.Name));
                 }
             }
+            messageWrapper.Submit(new UpdateEcuCFinishedInfoMessage());
         }
 
         /// <summary>
