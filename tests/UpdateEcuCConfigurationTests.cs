@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using torneTec.CmnEcuConfigBaseServices;
 using torneTec.SystemDesk.Entities.Communication;
 using torneTec.SystemDesk.Entities.EcuConfigurations;
 using torneTec.SystemDesk.Entities.EcuConfigurations.Core;
@@ -9,7 +8,6 @@ using torneTec.SystemDesk.Entities.Topology;
 using torneTec.SystemDesk.Libraries.BSWPluginBase;
 using torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Autosar_3_0_2.EcuC;
 using torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Exceptions;
-using torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Internal;
 using Xunit;
 
 namespace EcuCPlugin.Tests
