@@ -77,7 +77,7 @@ namespace torneTec.CmnEcuConfigBaseServices
             string property = targetMethod.Name.Substring(4);
             if (targetMethod.Name.StartsWith("set_", StringComparison.Ordinal))
             {
-                values[property] = args[0];
+                SetValue(property, args[0]);
                 return null;
             }
 
