@@ -10,7 +10,6 @@ using torneTec.SystemDesk.Entities.EntityFoundation.TypedElements;
 using torneTec.SystemDesk.Entities.Systems.ConnectionAnalysis;
 using torneTec.CmnEcuConfigBaseServices;
 using torneTec.SystemDesk.Libraries.BSWPluginBase;
-using torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Internal;
 using torneTec.SystemDesk.Libraries.EcuConfigurationServices.WrapperEntityImportExport;
 using torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Autosar_3_0_2.EcuC;
 using torneTec.SystemDesk.Entities.Communication;
@@ -110,7 +109,7 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Internal
             {
                 // now that all PDUs have been updated, we can
                 // set the global PDU of each IPdu path
-                EcuConfigurationContainer pduCollections = ecuCConfiguration.Container.First((c => c.DefinitionReference.EndsWith("/PduCollection", StringComparison.InvariantCulture)));
+                EcuConfigurationContainer pduCollections = ecuCConfiguration.Container.First(c => c.DefinitionReference.EndsWith("/PduCollection", StringComparison.InvariantCulture));
 
                 // we'll iterate IPduPaths and find the new PDUs
                 foreach (IPduPath path in ecuConfiguration.IPduRoutingTable.IPduPaths)
@@ -282,9 +281,7 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Internal
                             continue;
                         }
 
-                        bool include = IncludePdu(pdu, frameTriggering);
-
-                        if (!include)
+                        if (!IncludePdu(pdu, frameTriggering))
                         {
                             if (!skippedPdus.Contains(pdu))
                             {
@@ -404,29 +401,29 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Internal
                     // PDUs already collected with a frame in this direction, or already rejected,
                     // are skipped so one PDU gets one entry and one path.
                     if (pduTriggering.IPdu == null
-                        || pdusWithFrame.ContainsKey((PduValue)pduTriggering.IPdu)
-                        || skippedPdus.Contains((PduValue)pduTriggering.IPdu))
+                        || pdusWithFrame.ContainsKey(pduTriggering.IPdu)
+                        || skippedPdus.Contains(pduTriggering.IPdu))
                     {
                         continue;
                     }
 
                     if (!IncludePdu(pduTriggering.IPdu))
                     {
-                        if (!skippedPdus.Contains((PduValue)pduTriggering.IPdu))
+                        if (!skippedPdus.Contains(pduTriggering.IPdu))
                         {
-                            skippedPdus.Add((PduValue)pduTriggering.IPdu);
+                            skippedPdus.Add(pduTriggering.IPdu);
                         }
                         continue;
                     }
 
                     // The same PDU can be triggered on several ports or connectors; it is listed
                     // and name-checked only once.
-                    if (pdusWithoutFrame.Contains((PduValue)pduTriggering.IPdu))
+                    if (pdusWithoutFrame.Contains(pduTriggering.IPdu))
                     {
                         continue;
                     }
 
-                    pdusWithoutFrame.Add((PduValue)pduTriggering.IPdu);
+                    pdusWithoutFrame.Add(pduTriggering.IPdu);
 
                     if (pduNames.Contains(pduTriggering.IPdu.Name))
                     {

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using System.Collections.Generic;
 using torneTec.CmnEcuConfigBaseServices;
 
 namespace torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Autosar_3_0_2.EcuC
