@@ -109,14 +109,14 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Internal
             {
                 // now that all PDUs have been updated, we can
                 // set the global PDU of each IPdu path
-                EcuConfigurationContainer pduCollections = ecuCConfiguration.Container.First(c => c.DefinitionReference.EndsWith("/PduCollection", StringComparison.InvariantCulture));
+                EcuConfigurationContainer pduCollection = ecuCConfiguration.Container.First(c => c.DefinitionReference.EndsWith("/PduCollection", StringComparison.InvariantCulture));
 
                 // we'll iterate IPduPaths and find the new PDUs
                 foreach (IPduPath path in ecuConfiguration.IPduRoutingTable.IPduPaths)
                 {
                     // Paths are matched to exported containers by PDU name, which relies on names
                     // being unique; a path with no matching container gets null.
-                    path.GlobalPdu = pduCollections.SubContainers.FirstOrDefault(c => c.Name.Equals(path.PduValue.Name));
+                    path.GlobalPdu = pduCollection.SubContainers.FirstOrDefault(c => c.Name.Equals(path.PduValue.Name));
                 }
             }
             messageWrapper.Submit(new UpdateEcuCFinishedInfoMessage());
@@ -230,12 +230,12 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Internal
         {
             pduContainer.SysTPduToFrameMappingRef = (pduMapping != null ? (string)pduMapping.QualifiedName : null);
 
-            IPduValue logicPdu = pdu as IPduValue;
-            if (logicPdu != null)
+            IPduValue ipdu = pdu as IPduValue;
+            if (ipdu != null)
             {
                 // Length is copied only for IPduValue and NmPduValue; other PDU kinds keep
                 // whatever length the container already had.
-                pduContainer.PduLength = Convert.ToInt64(logicPdu.Length);
+                pduContainer.PduLength = Convert.ToInt64(ipdu.Length);
             }
             else if (pdu is NmPduValue)
             {
@@ -345,17 +345,17 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Internal
             // NPdus.
             if (type == typeof(NPduValue) && frameTriggering != null)
             {
-                Type layout = frameTriggering.GetType();
+                Type triggeringType = frameTriggering.GetType();
 
-                if (layout == typeof(CanFrameTriggeringValue))
+                if (triggeringType == typeof(CanFrameTriggeringValue))
                 {
                     return canTpAvailable;
                 }
-                if (layout == typeof(FlexrayFrameTriggeringValue))
+                if (triggeringType == typeof(FlexrayFrameTriggeringValue))
                 {
                     return frTpAvailable;
                 }
-                if (layout == typeof(LinFrameTriggeringValue))
+                if (triggeringType == typeof(LinFrameTriggeringValue))
                 {
                     return linTpAvailable;
                 }

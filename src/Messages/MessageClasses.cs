@@ -58,7 +58,7 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Messages
         /// <summary>
         /// Default Constructor.
         /// </summary>
-        public DuplicateIPduNameErrorMessage(PduValue signalIPdu)
+        public DuplicateIPduNameErrorMessage(PduValue pdu)
         {
             ModuleName = "EcuCPlugin";
             MainModuleNumber = 103;
@@ -68,8 +68,8 @@ namespace torneTec.SystemDesk.Plugins.BasicSw.EcuCPlugin.Messages
             // used here.
             MessageCode = 1002;
 
-            string entityLink = MessageForwarder.EncodeParameterLinkInfo("entity", signalIPdu);
-            AddParameter(signalIPdu.Name, entityLink);
+            string entityLink = MessageForwarder.EncodeParameterLinkInfo("entity", pdu);
+            AddParameter(pdu.Name, entityLink);
         }
     }
 
